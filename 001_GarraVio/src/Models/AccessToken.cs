@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace GarraVio.Models
 {
     public class AccessToken
@@ -11,6 +13,11 @@ namespace GarraVio.Models
         public string token_type { get; set; }
 
         public int expires_in { get; set; }
+
+        public static AccessToken FromJson(string json)
+        {
+            return JsonConvert.DeserializeObject<AccessToken>(json);
+        }
     }
 
     public class UserRegistrationDto
@@ -27,6 +34,11 @@ namespace GarraVio.Models
         public string lastname { get; set; }
         public string middlename { get; set; }
         public string ParentXmlId { get; set; }
+
+        public string ToJson()
+        {
+            return JsonConvert.SerializeObject(this);
+        }
 
     }
     public class TechOfficeUserInfoDto
@@ -62,5 +74,7 @@ namespace GarraVio.Models
         public string XmlId { get; set; }
 
         public string Login { get; set; }
+
+        public bool? Norequest { get; set; }
     }
 }

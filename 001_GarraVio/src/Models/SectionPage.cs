@@ -11,6 +11,7 @@ namespace GarraVio.Models
         RegisterPage,
         ScannerPage,
         WelcomPage,
-        AdvertisingPage
+        AdvertisingPage,
+        Notification
     }
 }

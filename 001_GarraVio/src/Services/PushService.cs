@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using GarraVio.Constants;
-using GarraVio.Exceptions;
 using GarraVio.Helpers;
 using GarraVio.Models;
 using Xamarin.Forms;
