@@ -103,7 +103,7 @@ namespace GarraVio.Helpers
 			HttpClient httpClient = new HttpClient();
 			if (isAuth)
 			{
-				url = url.Insert(url.IndexOf("api"), "Auth/");
+				url = url.Insert(url.IndexOf("api/"), "Auth/");
 			}			
 			HttpResponseMessage response = await httpClient.PostAsync(url, content);
 			return await response.Content.ReadAsStringAsync();
