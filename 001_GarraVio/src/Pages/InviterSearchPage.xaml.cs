@@ -31,7 +31,7 @@ namespace GarraVio.Pages
                 }
 
                 var respnse = result.Result;
-                vm.Users = new System.Collections.ObjectModel.ObservableCollection<UserSearchResponseModel>(respnse);
+                vm.Users = new System.Collections.ObjectModel.ObservableCollection<UserSearchResponseModel>(respnse ?? new List<UserSearchResponseModel>());
 
                 ActivityIndicator.IsVisible = false;
             };
