@@ -19,13 +19,15 @@ using Android.Locations;
 using System.IO;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(GarraVio.Droid.DroidBarCodeService))]
+
 namespace GarraVio.Droid
 {
   /// <summary>
   /// Handling size and orientation changes here keeps the activity from being recreated on
   /// rotation.
   /// </summary>
-  [Activity (Label = "GarraVio", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+  [Activity (Label = "GarraVio", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
 	public class GarraVioActivity : global::Xamarin.Forms.Platform.Android.FormsApplicationActivity
 	{
 		const int ShareImageId = 1000;
