@@ -33,6 +33,8 @@ namespace Android.App
 
         protected internal virtual void OnResume() { }
 
+        protected internal virtual void OnDestroy() { }
+
         public virtual void OnBackPressed() => Finish();
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }

@@ -24,7 +24,7 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static Context Context { get; private set; }
+        public static Context Context { get; internal set; }
 
         public static void Init(Context activity, Bundle bundle)
         {
@@ -131,6 +131,12 @@ namespace Xamarin.Forms.Platform.Android
             if (paused)
                 application?.SendResume();
             paused = false;
+        }
+
+        protected internal override void OnDestroy()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            Forms.Context = null;
         }
 
         public override void OnBackPressed()

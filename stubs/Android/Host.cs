@@ -47,6 +47,7 @@ namespace Android
             var activity = Current;
             Current = null;
             activity?.OnPause();
+            activity?.OnDestroy();
         }
 
         /// <summary>A push message reaches the app's GCM service.</summary>

@@ -83,44 +83,42 @@ public sealed class Phone : SynchronizationContext
     void Run(string[] words)
     {
         var text = words.Length > 1 ? string.Join(" ", words.Skip(1)) : null;
+        var page = CurrentPage;
+        var onScreen = Visible(page).ToList();
         switch (words[0])
         {
             case "launch":
                 var intent = new Intent(null, Host.FindLauncher());
-                Host.Launch(page == null ? intent : intent.PutExtra("page", page));
+                Host.Launch(this.page == null ? intent : intent.PutExtra("page", this.page));
                 break;
             case "restart":
                 Host.Close();
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
+                this.page = null;
                 goto case "launch";
             case "type":
-                ((InputView)CurrentPage.FindByName<Element>(words[1])).Text = words.Length > 2 ? words[2] : "";
+                Act(onScreen.OfType<InputView>().FirstOrDefault(e => NameOf(e, page) == words[1]), e => e.Text = words.Length > 2 ? words[2] : "");
                 break;
             case "tap":
-                var button = Visible(CurrentPage).OfType<Button>().FirstOrDefault(b => b.Text == text && Enabled(b));
-                if (button == null)
-                    Host.Print("no button: " + text);
-                else
-                    ((IButtonController)button).SendClicked();
+                Act(onScreen.OfType<Button>().FirstOrDefault(b => b.Text == text && Enabled(b)), b => ((IButtonController)b).SendClicked());
                 break;
             case "submit":
-                ((ISearchBarController)CurrentPage.FindByName<SearchBar>(words[1])).OnSearchButtonPressed();
+                Act(onScreen.OfType<SearchBar>().FirstOrDefault(e => NameOf(e, page) == words[1]), e => ((ISearchBarController)e).OnSearchButtonPressed());
                 break;
             case "pick":
-                var list = Visible(CurrentPage).OfType<ListView>().First();
-                list.SelectedItem = list.ItemsSource.Cast<object>().ElementAt(int.Parse(words[1]) - 1);
+                Act(onScreen.OfType<ListView>().FirstOrDefault(), list => list.SelectedItem = list.ItemsSource.Cast<object>().ElementAt(int.Parse(words[1]) - 1));
                 break;
             case "scan":
-                Visible(CurrentPage).OfType<ZXingScannerView>().First().RaiseScanResult(new ZXing.Result(text, null, null, ZXing.BarcodeFormat.QR_CODE));
+                Act(onScreen.OfType<ZXingScannerView>().FirstOrDefault(), camera => camera.RaiseScanResult(new ZXing.Result(text, null, null, ZXing.BarcodeFormat.QR_CODE)));
                 break;
             case "back":
-                Host.Current.OnBackPressed();
+                Act(Host.Current, activity => activity.OnBackPressed());
                 break;
             case "push":
                 var message = new Intent("com.google.android.c2dm.intent.RECEIVE");
                 foreach (var field in text.Split(' ').Select(f => f.Split('=', 2)))
-                    message.PutExtra(field[0], field[1]);
+                    message.PutExtra(field[0], field.Length > 1 ? field[1] : "");
                 Host.Push(message);
                 break;
             case "open":
@@ -133,7 +131,19 @@ public sealed class Phone : SynchronizationContext
                 Host.Print("unknown command: " + string.Join(" ", words));
                 break;
         }
+
+        void Act<T>(T target, Action<T> act)
+        {
+            if (target == null)
+                Host.Print("not on screen: " + text);
+            else
+                act(target);
+        }
     }
+
+    static string NameOf(Element element, Page page) => page.GetType()
+        .GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+        .FirstOrDefault(f => f.GetValue(page) == element)?.Name;
 
     static Page CurrentPage => Host.Current == null ? null
         : Application.Current.MainPage is NavigationPage navigation ? navigation.CurrentPage : Application.Current.MainPage;
@@ -164,10 +174,6 @@ public sealed class Phone : SynchronizationContext
             return;
         }
 
-        string NameOf(Element element) => current.GetType()
-            .GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .FirstOrDefault(f => f.GetValue(current) == element)?.Name;
-
         screen.AppendLine("== " + current.GetType().Name);
         foreach (var element in Visible(current))
         {
@@ -177,10 +183,10 @@ public sealed class Phone : SynchronizationContext
                     screen.AppendLine("label: " + label.Text);
                     break;
                 case Entry entry:
-                    screen.AppendLine($"entry {NameOf(entry)} [{entry.Placeholder}]: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}");
+                    screen.AppendLine($"entry {NameOf(entry, current)} [{entry.Placeholder}]: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}");
                     break;
                 case SearchBar search:
-                    screen.AppendLine($"search bar {NameOf(search)} [{search.Placeholder}]: {search.Text}");
+                    screen.AppendLine($"search bar {NameOf(search, current)} [{search.Placeholder}]: {search.Text}");
                     break;
                 case Button button:
                     screen.AppendLine("button: " + button.Text + (Enabled(button) ? "" : " (disabled)"));
