@@ -87,16 +87,17 @@ public sealed class Phone : SynchronizationContext
         var onScreen = Visible(page).ToList();
         switch (words[0])
         {
-            case "launch":
-                var intent = new Intent(null, Host.FindLauncher());
-                Host.Launch(this.page == null ? intent : intent.PutExtra("page", this.page));
-                break;
             case "restart":
+                this.page = null;
+                goto case "launch";
+            case "launch":
+                // The app that ran before is closed and gone, as when its process ends.
                 Host.Close();
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
-                this.page = null;
-                goto case "launch";
+                var intent = new Intent(null, Host.FindLauncher());
+                Host.Launch(this.page == null ? intent : intent.PutExtra("page", this.page));
+                break;
             case "type":
                 Act(onScreen.OfType<InputView>().FirstOrDefault(e => NameOf(e, page) == words[1]), e => e.Text = words.Length > 2 ? words[2] : "");
                 break;
