@@ -3,9 +3,7 @@
 // Appearing and Disappearing along navigation, Sleep and Resume).
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -115,8 +113,6 @@ namespace Xamarin.Forms.Platform.Android
             this.application = application;
             Application.Current = application;
             application.SendStart();
-            visible?.SendDisappearing();
-            visible = null;
             Show(application.MainPage);
         }
 

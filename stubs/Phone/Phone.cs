@@ -2,7 +2,7 @@
 // MainLauncher, runs the app on one main thread, waits after each command until the app is idle (no
 // queued work, no running async void handler), then shows the screen. It adds nothing to the app.
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Text;
@@ -155,7 +155,7 @@ public sealed class Phone : SynchronizationContext
         Host.Close();
     }
 
-    static System.Collections.Generic.IEnumerable<Element> Visible(Element element)
+    static IEnumerable<Element> Visible(Element element)
     {
         if (element == null || element is VisualElement visual && !visual.IsVisible)
             yield break;

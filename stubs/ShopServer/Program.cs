@@ -4,8 +4,6 @@ using System.Text.Json;
 
 ShopServer.Create(args).Run();
 
-public partial class Program { }
-
 public static class ShopServer
 {
     static readonly JsonSerializerOptions JsonOut = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
