@@ -81,6 +81,9 @@ namespace GarraVio.Tests
             phone.Do("tap По QR-коду пригласителя");
 
             Assert.Contains("alert: Ошибка: Неверный QR код", phone.Do("scan http://example.org/?parentXML=1001"));
+            var unknown = phone.Do("scan http://shop.example/clients/registration/?parentXML=999999");
+            Assert.Contains("== RegisterPage", unknown);
+            Assert.DoesNotContain("crash", unknown);
             phone.Do("back");
             phone.Do("tap По QR-коду пригласителя");
             var register = phone.Do("scan http://shop.example/clients/registration/?parentXML=1002");
@@ -126,6 +129,11 @@ namespace GarraVio.Tests
             phone.Do("type PasswordEntry maria123");
             phone.Do("type ConfirmPasswordEntry maria123");
             phone.Do("type EmailEntry maria2@mail.example");
+            phone.Do("network off");
+            var offline = phone.Do("tap Зарегистрироваться");
+            Assert.Contains("alert: Ошибка: Пожалуйста, проверьте интернет соединение", offline);
+            Assert.Contains("button: Зарегистрироваться\n", offline.Replace("\r", ""));
+            phone.Do("network on");
             var taken = phone.Do("tap Зарегистрироваться");
             Assert.Contains("alert: Ошибка: Регистрация не удалась, попробуйте позднее", taken);
             Assert.Contains("button: Зарегистрироваться\n", taken.Replace("\r", ""));

@@ -27,6 +27,8 @@ namespace GarraVio.Tests
             Assert.Equal(42, success.Result);
             Assert.False(failure.IsSuccess);
             Assert.Equal("broken", failure.ResultMessage);
+            Assert.False(success.NullOrFailed);
+            Assert.True(failure.NullOrFailed);
         }
 
         [Fact]

@@ -1,5 +1,8 @@
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
+using GarraVio.Constants;
+using GarraVio.Helpers;
 using GarraVio.Models;
 using GarraVio.Services;
 using Newtonsoft.Json;
@@ -45,8 +48,9 @@ namespace GarraVio.Tests
         }
 
         [Fact]
-        public async Task TechOfficeAndMemberByXmlId()
+        public async Task TechOfficeAndMemberByXmlIdOrLogin()
         {
+            Assert.Equal("Иван", (await SearchService.GetNameByLogin("Ivan")).FirstName);
             Assert.Equal("1", (await SearchService.GetTechOfficeUserInfo()).XmlId);
             Assert.Equal("Мария", (await SearchService.GetUserInfoByXmlId("1002")).FirstName);
             Assert.Null(await SearchService.GetUserInfoByXmlId("999999"));
@@ -61,6 +65,7 @@ namespace GarraVio.Tests
             Assert.Contains("svc-device", TestShop.Start().Devices);
             await PushService.DeleteDeviceId("svc-device", null);
             Assert.DoesNotContain("svc-device", TestShop.Start().Devices);
+            Assert.False((await WebClientHelper.PostAsync(StringConstants.RootApiUrl + "api/push/none", new StringContent(""), null, true)).IsSuccess);
         }
     }
 }

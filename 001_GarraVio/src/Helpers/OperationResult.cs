@@ -23,7 +23,7 @@ namespace GarraVio.Helpers
         {
             get
             {
-                return Result != null && IsSuccess;
+                return Result == null || !IsSuccess;
             }
         }
     }

@@ -96,17 +96,20 @@ namespace GarraVio.Helpers
 		}
 
 		/// <summary>
-		/// The status code is never checked, so an error reply body is returned as if it succeeded.
+		/// An error status code throws, so an error reply reaches the caller as a failure.
 		/// </summary>
 		private static async Task<string> PostAsync(string url, HttpContent content, bool isAuth)
 		{
-			HttpClient httpClient = new HttpClient();
-			if (isAuth)
+			using (HttpClient httpClient = new HttpClient())
 			{
-				url = url.Insert(url.IndexOf("api/"), "Auth/");
-			}			
-			HttpResponseMessage response = await httpClient.PostAsync(url, content);
-			return await response.Content.ReadAsStringAsync();
+				if (isAuth)
+				{
+					url = url.Insert(url.IndexOf("api/"), "Auth/");
+				}
+				HttpResponseMessage response = await httpClient.PostAsync(url, content);
+				response.EnsureSuccessStatusCode();
+				return await response.Content.ReadAsStringAsync();
+			}
 		}
 
 		public static async Task<OperationResult<string>> GetAsync(string query, Page page)
@@ -180,9 +183,12 @@ namespace GarraVio.Helpers
 
 		private static async Task<string> GetAsync(string url)
 		{
-		    HttpClient httpClient = new HttpClient();
-			HttpResponseMessage response = await httpClient.GetAsync(url);
-			return await response.Content.ReadAsStringAsync();
+			using (HttpClient httpClient = new HttpClient())
+			{
+				HttpResponseMessage response = await httpClient.GetAsync(url);
+				response.EnsureSuccessStatusCode();
+				return await response.Content.ReadAsStringAsync();
+			}
 		}
 
         /// <summary>

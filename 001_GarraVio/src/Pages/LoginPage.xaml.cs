@@ -28,11 +28,13 @@ namespace GarraVio.Pages
                 this.passwordEntry.Text = Settings.CurrentUserPassword;
                 this.LoginProcess();
             }
-
-            this.ActionButtons.IsVisible = true;
-            this.ActivityIndicator.IsRunning = false;
-            this.passwordEntry.IsEnabled = true;
-            this.usernameEntry.IsEnabled = true;
+            else
+            {
+                this.ActionButtons.IsVisible = true;
+                this.ActivityIndicator.IsRunning = false;
+                this.passwordEntry.IsEnabled = true;
+                this.usernameEntry.IsEnabled = true;
+            }
         }
 
         /// <summary>
@@ -104,6 +106,13 @@ namespace GarraVio.Pages
                         var unregisteredDeviceId = (string)Application.Current.Properties["UnregisteredDeviceId"];
                         await PushService.DeleteDeviceId(unregisteredDeviceId, this);
                     }
+                }
+                else
+                {
+                    this.ActionButtons.IsVisible = true;
+                    this.ActivityIndicator.IsRunning = false;
+                    this.passwordEntry.IsEnabled = true;
+                    this.usernameEntry.IsEnabled = true;
                 }
             }
             else

@@ -28,7 +28,7 @@ namespace GarraVio.Pages
             if (string.IsNullOrEmpty(xmlId))
             {
                 var task = await WebClientHelper.InvokeSafe(SearchService.GetTechOfficeUserInfo, this);
-                if (!task.NullOrFailed)
+                if (task.NullOrFailed)
                 {
                     return;
                 }
@@ -47,7 +47,7 @@ namespace GarraVio.Pages
                 // name.
                 var task = await WebClientHelper.InvokeSafe(GetUserInfo, this);
 
-                if (!task.IsSuccess)
+                if (task.NullOrFailed)
                 {
                     return;
                 }
@@ -79,7 +79,11 @@ namespace GarraVio.Pages
             {
                 var registrationComplete = await WebClientHelper.InvokeSafe(() => AuthenticationService.Register(userToRegister), this);
                 if (!registrationComplete.IsSuccess)
+                {
+                    RegistrationFormLayout.IsEnabled = true;
+                    ActivityIndicator.IsRunning = false;
                     return;
+                }
                 // A completed call can still return false for a non-success HTTP status; the form
                 // is re-enabled so the user can retry.
                 if (!registrationComplete.Result)
@@ -93,7 +97,11 @@ namespace GarraVio.Pages
                 // returns only a success flag.
                 var xmlId = await WebClientHelper.InvokeSafe(() => SearchService.GetXmlIdByLogin(userToRegister.login), this);
                 if (!xmlId.IsSuccess)
+                {
+                    RegistrationFormLayout.IsEnabled = true;
+                    ActivityIndicator.IsRunning = false;
                     return;
+                }
                 var rootPage = Navigation.NavigationStack.FirstOrDefault();
 
                 if (rootPage != null)

@@ -27,6 +27,7 @@ namespace GarraVio.Pages
                     if (!isValidQr)
                     {
                         await DisplayAlert("Ошибка", "Неверный QR код", "OK");
+                        zxing.IsAnalyzing = true;
                         return;
                     }
 

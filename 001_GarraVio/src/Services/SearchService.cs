@@ -25,7 +25,9 @@ namespace GarraVio.Services
                 httpClient.DefaultRequestHeaders.Add("Authorization", "Basic " + AuthorizationService.Authorization);
 
                 // Unlike the text searches, this request ends with Constants.ApiPostfix.
-                var response = await httpClient.GetAsync(Constants.getXmlIdByLogin + AuthorizationService.CurrentLogin + "&login=" + login + Constants.ApiPostfix);
+                var response = await httpClient.GetAsync(Constants.getXmlIdByLogin + AuthorizationService.CurrentLogin + "&login=" + WebUtility.UrlEncode(login) + Constants.ApiPostfix);
+
+                response.EnsureSuccessStatusCode();
 
                 var serializedData = await response.Content.ReadAsStringAsync();
 
@@ -53,6 +55,8 @@ namespace GarraVio.Services
                 httpClient.DefaultRequestHeaders.Add("Authorization", "Basic " + AuthorizationService.Authorization);
 
                 var response = await httpClient.GetAsync(Constants.searchUserByLogin + AuthorizationService.CurrentLogin + "&xml_id=" + xmlId + Constants.ApiPostfix);
+
+                response.EnsureSuccessStatusCode();
 
                 var serializedData = await response.Content.ReadAsStringAsync();
 
@@ -89,7 +93,9 @@ namespace GarraVio.Services
             {
                 httpClient.DefaultRequestHeaders.Add("Authorization", "Basic " + AuthorizationService.Authorization);
 
-                var response = await httpClient.GetAsync(Constants.searchUserByLogin + AuthorizationService.CurrentLogin + "&search_text=" + login);
+                var response = await httpClient.GetAsync(Constants.searchUserByLogin + AuthorizationService.CurrentLogin + "&search_text=" + WebUtility.UrlEncode(login));
+
+                response.EnsureSuccessStatusCode();
 
                 var serializedData = await response.Content.ReadAsStringAsync();
 
@@ -114,9 +120,8 @@ namespace GarraVio.Services
 
                 var model2 = JsonConvert.DeserializeObject<IEnumerable<UserSearchResponseModel>>(result);
 
-                // Only the entry whose lower-cased login equals the given login is returned. The
-                // given login itself is not lower-cased, so a login with capitals never matches.
-                model = model2.FirstOrDefault(u => u.Login.ToLowerInvariant().Equals(login));
+                // Only the entry whose login equals the given login, whatever their case, is returned.
+                model = model2.FirstOrDefault(u => u.Login.ToLowerInvariant().Equals(login.ToLowerInvariant()));
 
                 return model;
             }
@@ -133,6 +138,8 @@ namespace GarraVio.Services
                 httpClient.DefaultRequestHeaders.Add("Authorization", "Basic " + AuthorizationService.Authorization);
 
                 var response = await httpClient.GetAsync(Constants.searchUserByLogin + AuthorizationService.CurrentLogin + "&techoffice=Y");
+
+                response.EnsureSuccessStatusCode();
 
                 var serializedData = await response.Content.ReadAsStringAsync();
 
@@ -175,7 +182,9 @@ namespace GarraVio.Services
             {
                 httpClient.DefaultRequestHeaders.Add("Authorization", "Basic " + AuthorizationService.Authorization);
 
-                var response = await httpClient.GetAsync(Constants.searchUserByLogin + AuthorizationService.CurrentLogin + "&search_text=" + query);
+                var response = await httpClient.GetAsync(Constants.searchUserByLogin + AuthorizationService.CurrentLogin + "&search_text=" + WebUtility.UrlEncode(query));
+
+                response.EnsureSuccessStatusCode();
 
                 var serializedData = await response.Content.ReadAsStringAsync();
 
