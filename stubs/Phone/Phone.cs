@@ -82,22 +82,16 @@ public sealed class Phone : SynchronizationContext
 
     void Run(string[] words)
     {
+        if (words[0] == "launch" || words[0] == "restart")
+        {
+            Launch(words[0] == "restart");
+            return;
+        }
         var text = words.Length > 1 ? string.Join(" ", words.Skip(1)) : null;
         var page = CurrentPage;
         var onScreen = Visible(page).ToList();
         switch (words[0])
         {
-            case "restart":
-                this.page = null;
-                goto case "launch";
-            case "launch":
-                // The app that ran before is closed and gone, as when its process ends.
-                Host.Close();
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                var intent = new Intent(null, Host.FindLauncher());
-                Host.Launch(this.page == null ? intent : intent.PutExtra("page", this.page));
-                break;
             case "type":
                 Act(onScreen.OfType<InputView>().FirstOrDefault(e => NameOf(e, page) == words[1]), e => e.Text = words.Length > 2 ? words[2] : "");
                 break;
@@ -140,6 +134,22 @@ public sealed class Phone : SynchronizationContext
             else
                 act(target);
         }
+    }
+
+    /// <summary>
+    /// The app that ran before is closed and gone, as when its process ends: this frame never held its
+    /// pages, so once the new app is Application.Current, collecting takes the old activity and its
+    /// message subscriptions with it.
+    /// </summary>
+    void Launch(bool restart)
+    {
+        if (restart)
+            page = null;
+        Host.Close();
+        var intent = new Intent(null, Host.FindLauncher());
+        Host.Launch(page == null ? intent : intent.PutExtra("page", page));
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
     }
 
     static string NameOf(Element element, Page page) => page.GetType()
