@@ -121,7 +121,8 @@ namespace GarraVio.Services
                 var model2 = JsonConvert.DeserializeObject<IEnumerable<UserSearchResponseModel>>(result);
 
                 // Only the entry whose login equals the given login, whatever their case, is returned.
-                model = model2.FirstOrDefault(u => u.Login.ToLowerInvariant().Equals(login.ToLowerInvariant()));
+                var lowerLogin = login.ToLowerInvariant();
+                model = model2.FirstOrDefault(u => u.Login.ToLowerInvariant().Equals(lowerLogin));
 
                 return model;
             }
