@@ -98,16 +98,16 @@ namespace GarraVio.Droid
       Intent shareIntent = new Intent(Intent.ActionSend);
       shareIntent.SetType("image/png");
       var handler = new Xamarin.Forms.Platform.Android.StreamImagesourceHandler();
-      var ff = await handler.LoadImageAsync(imageSource, this);
+      var bitmap = await handler.LoadImageAsync(imageSource, this);
       // The file name is fixed, so each share overwrites the previous image in the public
       // Downloads folder.
-      var documentsPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads + Java.IO.File.Separator + "qrCode.png");
+      var qrCodeFile = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads + Java.IO.File.Separator + "qrCode.png");
       // The file is closed before the intent is sent so the receiving app reads a complete PNG.
-      using (var fileStream = new FileStream(documentsPath.AbsolutePath, FileMode.Create))
+      using (var fileStream = new FileStream(qrCodeFile.AbsolutePath, FileMode.Create))
       {
-        ff.Compress(Bitmap.CompressFormat.Png, 100, fileStream);
+        bitmap.Compress(Bitmap.CompressFormat.Png, 100, fileStream);
       }
-      shareIntent.PutExtra(Android.Content.Intent.ExtraStream, Android.Net.Uri.FromFile(documentsPath));
+      shareIntent.PutExtra(Android.Content.Intent.ExtraStream, Android.Net.Uri.FromFile(qrCodeFile));
       var chooserIntent = Intent.CreateChooser(shareIntent, "Share via");
       StartActivityForResult(chooserIntent, ShareImageId);
     }

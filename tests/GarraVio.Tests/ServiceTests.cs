@@ -20,10 +20,10 @@ namespace GarraVio.Tests
         [Fact]
         public async Task TokenForGoodCredentialsOnlyAnErrorOtherwise()
         {
-            var token = await AuthenticationService.GetAccesToken("ivan", "ivan123");
+            var token = await AuthenticationService.GetAccessToken("ivan", "ivan123");
 
             Assert.False(string.IsNullOrEmpty(token.access_token));
-            await Assert.ThrowsAnyAsync<JsonException>(() => AuthenticationService.GetAccesToken("ivan", "wrong"));
+            await Assert.ThrowsAnyAsync<JsonException>(() => AuthenticationService.GetAccessToken("ivan", "wrong"));
         }
 
         [Fact]

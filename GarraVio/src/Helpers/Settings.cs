@@ -71,15 +71,15 @@ namespace GarraVio.Helpers
         {
             get
             {
-                var serilized = AppSettings.GetValueOrDefault(CurrentUserKey, CurrentUserDefault);
+                var serialized = AppSettings.GetValueOrDefault(CurrentUserKey, CurrentUserDefault);
 
-                return JsonConvert.DeserializeObject<UserSearchResponseModel>(serilized);
+                return JsonConvert.DeserializeObject<UserSearchResponseModel>(serialized);
             }
             set
             {
-                var serizlized = JsonConvert.SerializeObject(value);
+                var serialized = JsonConvert.SerializeObject(value);
 
-                AppSettings.AddOrUpdateValue(CurrentUserKey, serizlized);
+                AppSettings.AddOrUpdateValue(CurrentUserKey, serialized);
             }
         }
 

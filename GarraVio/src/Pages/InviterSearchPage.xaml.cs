@@ -18,7 +18,7 @@ namespace GarraVio.Pages
 
             BindingContext = vm;
 
-            SearchFor.SearchButtonPressed += async (e, a) =>
+            SearchFor.SearchButtonPressed += async (sender, e) =>
             {
                 ActivityIndicator.IsVisible = true;
                 vm.Users.Clear();

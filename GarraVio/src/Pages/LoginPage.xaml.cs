@@ -81,7 +81,7 @@ namespace GarraVio.Pages
 
             var userLogin = this.usernameEntry.Text.ToLowerInvariant();
             userLogin = userLogin.Trim();
-            var result = await WebClientHelper.InvokeSafe(() => AuthenticationService.GetAccesToken(userLogin, this.passwordEntry.Text), null);
+            var result = await WebClientHelper.InvokeSafe(() => AuthenticationService.GetAccessToken(userLogin, this.passwordEntry.Text), null);
             if (result.IsSuccess)
             {
                 Settings.CurrentUserLogin = userLogin;
@@ -98,8 +98,8 @@ namespace GarraVio.Pages
                     this.Navigation.InsertPageBefore(welcomePage, this);
                     await this.Navigation.PopAsync();
                     var deviceId = (string)Application.Current.Properties["DeviceId"];
-                    var devecieType = (DeviceType)Application.Current.Properties["DeviceType"];
-                    await PushService.PostDeviceId(deviceId, devecieType, this);
+                    var deviceType = (DeviceType)Application.Current.Properties["DeviceType"];
+                    await PushService.PostDeviceId(deviceId, deviceType, this);
 
                     if (Application.Current.Properties.ContainsKey("UnregisteredDeviceId"))
                     {

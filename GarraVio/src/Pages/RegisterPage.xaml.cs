@@ -27,14 +27,14 @@ namespace GarraVio.Pages
             base.OnAppearing();
             if (string.IsNullOrEmpty(xmlId))
             {
-                var task = await WebClientHelper.InvokeSafe(SearchService.GetTechOfficeUserInfo, this);
-                if (task.NullOrFailed)
+                var result = await WebClientHelper.InvokeSafe(SearchService.GetTechOfficeUserInfo, this);
+                if (result.NullOrFailed)
                 {
                     return;
                 }
 
                 // Replaces the empty id so the registration request always carries a sponsor.
-                xmlId = task.Result.XmlId;
+                xmlId = result.Result.XmlId;
 
                 // The default sponsor is not shown to the user, so both inviter labels are hidden.
                 InviterNameLabel.IsVisible = false;
@@ -45,14 +45,14 @@ namespace GarraVio.Pages
             {
                 // An inviter id was passed in, so it is looked up only to display the inviter's
                 // name.
-                var task = await WebClientHelper.InvokeSafe(GetUserInfo, this);
+                var result = await WebClientHelper.InvokeSafe(GetUserInfo, this);
 
-                if (task.NullOrFailed)
+                if (result.NullOrFailed)
                 {
                     return;
                 }
 
-                var user = task.Result;
+                var user = result.Result;
                 InviterName.Text = $"{user.FirstName} {user.LastName}";
             }
         }
@@ -95,8 +95,8 @@ namespace GarraVio.Pages
                 }
                 // The new member's own id is fetched by login after registering, since Register
                 // returns only a success flag.
-                var xmlId = await WebClientHelper.InvokeSafe(() => SearchService.GetXmlIdByLogin(userToRegister.login), this);
-                if (!xmlId.IsSuccess)
+                var xmlIdResult = await WebClientHelper.InvokeSafe(() => SearchService.GetXmlIdByLogin(userToRegister.login), this);
+                if (!xmlIdResult.IsSuccess)
                 {
                     RegistrationFormLayout.IsEnabled = true;
                     ActivityIndicator.IsRunning = false;
@@ -107,7 +107,7 @@ namespace GarraVio.Pages
                 if (rootPage != null)
                 {
                     App.IsUserLoggedIn = true;
-                    var inviterUser = new UserSearchResponseModel { FirstName = userToRegister.firstname, XmlId = xmlId.Result };
+                    var inviterUser = new UserSearchResponseModel { FirstName = userToRegister.firstname, XmlId = xmlIdResult.Result };
 
                     // The welcome page goes in below the current root, so popping to root leaves
                     // it as the only page and the sign-up pages cannot be returned to.

@@ -14,7 +14,7 @@ namespace GarraVio.Services
         /// Posts the credentials as form fields to the token endpoint and returns the parsed token,
         /// or null when parsing gives nothing.
         /// </summary>
-        public static async Task<AccessToken> GetAccesToken(string login, string password)
+        public static async Task<AccessToken> GetAccessToken(string login, string password)
         {
             var postData = new List<KeyValuePair<string, string>>();
             postData.Add(new KeyValuePair<string, string>("login", login));

@@ -75,9 +75,9 @@ namespace GarraVio.Services
 
                 // A response is taken as a list; only its first element is used, or null if it is
                 // empty.
-                var model2 = JsonConvert.DeserializeObject<IEnumerable<UserSearchResponseModel>>(result);
+                var users = JsonConvert.DeserializeObject<IEnumerable<UserSearchResponseModel>>(result);
 
-                model = model2.FirstOrDefault();
+                model = users.FirstOrDefault();
             }
 
             return model;
@@ -118,11 +118,11 @@ namespace GarraVio.Services
                     return null;
                 }
 
-                var model2 = JsonConvert.DeserializeObject<IEnumerable<UserSearchResponseModel>>(result);
+                var users = JsonConvert.DeserializeObject<IEnumerable<UserSearchResponseModel>>(result);
 
                 // Only the entry whose login equals the given login, whatever their case, is returned.
                 var lowerLogin = login.ToLowerInvariant();
-                model = model2.FirstOrDefault(u => u.Login.ToLowerInvariant().Equals(lowerLogin));
+                model = users.FirstOrDefault(u => u.Login.ToLowerInvariant().Equals(lowerLogin));
 
                 return model;
             }
