@@ -141,8 +141,7 @@ namespace GarraVio.Droid
       stream.Position = 0;
       var imageBytes = stream.ToArray();
 
-      ImageSource imageSource = ImageSource.FromStream(() => new System.IO.MemoryStream(imageBytes));
-      return imageSource;
+      return ImageSource.FromStream(() => new System.IO.MemoryStream(imageBytes));
     }
   }
 }

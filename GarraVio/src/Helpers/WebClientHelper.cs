@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using GarraVio.Constants;
 using Plugin.Connectivity;
 using GarraVio.Models;
-using Newtonsoft.Json;
 using Xamarin.Forms;
 
 namespace GarraVio.Helpers
@@ -39,15 +38,13 @@ namespace GarraVio.Helpers
 				}
 				catch (Exception ex)
 				{
-					Exception exception = ex;
-					string message = StringConstants.UnknownErrorMessage;
 					if (page != null)
 					{
-						await page.DisplayAlert(StringConstants.ErrorTitle, message, StringConstants.ErrorCancelMessage);
+						await page.DisplayAlert(StringConstants.ErrorTitle, StringConstants.UnknownErrorMessage, StringConstants.ErrorCancelMessage);
 					}
 					// The alert shows the generic unknown-error text, but the result carries the
 					// raw exception message.
-					operationResult = OperationResultHelper.CreateFailure<string>(exception.Message);
+					operationResult = OperationResultHelper.CreateFailure<string>(ex.Message);
 				}
 			}
 
@@ -78,18 +75,15 @@ namespace GarraVio.Helpers
 					string response = await PostAsync(url, content, isAuth);
 					// An empty or whitespace response deserializes to null rather than throwing,
 					// so success can hold a null value.
-					T t = JsonConvert.DeserializeObject<T>(response);
-					operationResult = OperationResultHelper.CreateSuccess<T>(t, "Success");
+					operationResult = OperationResultHelper.CreateSuccess<T>(JsonConvert.DeserializeObject<T>(response), "Success");
 				}
 				catch (Exception ex)
 				{
-					Exception exception = ex;
-					string message = StringConstants.UnknownErrorMessage;
 					if (page != null)
 					{
-						await page.DisplayAlert(StringConstants.ErrorTitle, message, StringConstants.ErrorCancelMessage);
+						await page.DisplayAlert(StringConstants.ErrorTitle, StringConstants.UnknownErrorMessage, StringConstants.ErrorCancelMessage);
 					}
-					operationResult = OperationResultHelper.CreateFailure<T>(exception.Message);
+					operationResult = OperationResultHelper.CreateFailure<T>(ex.Message);
 				}
 			}
 			return operationResult;
@@ -135,13 +129,11 @@ namespace GarraVio.Helpers
 			}
 			catch (Exception ex)
 			{
-				Exception exception = ex;
-				string message = StringConstants.UnknownErrorMessage;
 				if (page != null)
 				{
-					await page.DisplayAlert(StringConstants.ErrorTitle, message, StringConstants.ErrorCancelMessage);
+					await page.DisplayAlert(StringConstants.ErrorTitle, StringConstants.UnknownErrorMessage, StringConstants.ErrorCancelMessage);
 				}
-				operationResult = OperationResultHelper.CreateFailure<string>(exception.Message);
+				operationResult = OperationResultHelper.CreateFailure<string>(ex.Message);
 			}
 
 			return operationResult;
@@ -163,19 +155,16 @@ namespace GarraVio.Helpers
 				else
 				{
 					string response = await GetAsync(query);
-					T t = JsonConvert.DeserializeObject<T>(response);
-					operationResult = OperationResultHelper.CreateSuccess<T>(t, "Success");
+					operationResult = OperationResultHelper.CreateSuccess<T>(JsonConvert.DeserializeObject<T>(response), "Success");
 				}
 			}
 			catch (Exception ex)
 			{
-				Exception exception = ex;
-				string message = StringConstants.UnknownErrorMessage;
 				if (page != null)
 				{
-					await page.DisplayAlert(StringConstants.ErrorTitle, message, StringConstants.ErrorCancelMessage);
+					await page.DisplayAlert(StringConstants.ErrorTitle, StringConstants.UnknownErrorMessage, StringConstants.ErrorCancelMessage);
 				}
-				operationResult = OperationResultHelper.CreateFailure<T>(exception.Message);
+				operationResult = OperationResultHelper.CreateFailure<T>(ex.Message);
 			}
 
 			return operationResult;
@@ -217,13 +206,11 @@ namespace GarraVio.Helpers
             }
             catch (Exception ex)
             {
-                Exception exception = ex;
-                string message = StringConstants.UnknownErrorMessage;
                 if (page != null)
                 {
-                    await page.DisplayAlert(StringConstants.ErrorTitle, message, StringConstants.ErrorCancelMessage);
+                    await page.DisplayAlert(StringConstants.ErrorTitle, StringConstants.UnknownErrorMessage, StringConstants.ErrorCancelMessage);
                 }
-                operationResult = OperationResultHelper.CreateFailure<T>(exception.Message);
+                operationResult = OperationResultHelper.CreateFailure<T>(ex.Message);
             }
 
             return operationResult;

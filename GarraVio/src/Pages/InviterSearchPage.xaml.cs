@@ -30,8 +30,7 @@ namespace GarraVio.Pages
                     return;
                 }
 
-                var respnse = result.Result;
-                vm.Users = new System.Collections.ObjectModel.ObservableCollection<UserSearchResponseModel>(respnse ?? new List<UserSearchResponseModel>());
+                vm.Users = new System.Collections.ObjectModel.ObservableCollection<UserSearchResponseModel>(result.Result ?? new List<UserSearchResponseModel>());
 
                 ActivityIndicator.IsVisible = false;
             };
